@@ -1,0 +1,10 @@
+namespace PokeNotifier
+{
+	/// <summary>
+	/// Builds a PokeCard on the platform side.
+	/// </summary>
+	public interface INotification
+	{
+		PokeCard makePokeCard ();
+	}
+}

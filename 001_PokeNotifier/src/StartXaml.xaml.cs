@@ -1,0 +1,67 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PokeNotifier
+{
+    public partial class StartXaml : ContentPage
+    {
+        public StartXaml()
+        {
+			// The navigation bar is hidden before the XAML is loaded.
+			NavigationPage.SetHasNavigationBar(this, false);
+
+            Initialize();
+        }
+
+        
+
+		protected void Initialize()
+		{
+            InitializeComponent();
+            BackgroundColor = (Color)App.Instance.Resources["bluePrimary"];
+		}
+
+		protected override async void OnAppearing()
+        {
+			// There is a 300 ms pause, then each element scales in only after the previous one has
+			// finished.
+			await Task.Delay(300);
+
+			await label1.ScaleTo(1.0, (uint)App.AnimationSpeed, Easing.SinIn);
+            await label2.ScaleTo(1.0, (uint)App.AnimationSpeed, Easing.SinIn);
+			await buttonStack1.ScaleTo(1.0, (uint)App.AnimationSpeed, Easing.SinIn);
+
+		}
+
+		private async void signupClicked(object sender, EventArgs e)
+        {
+            Acr.UserDialogs.UserDialogs.Instance.Loading("Contacting server...");
+            // A true result opens registration in update mode, and false goes straight to home.
+            bool isRegisteredUser = await App.ParseManager.CreateAnonUser();
+
+            Acr.UserDialogs.UserDialogs.Instance.ShowSuccess("Success!", 2000);
+
+			// The fades are awaited in sequence, so navigation starts only after all three are
+			// done.
+			await label1.FadeTo(0, (uint)App.AnimationSpeed, Easing.SinIn);
+            await label2.FadeTo(0, (uint)App.AnimationSpeed, Easing.SinIn);
+			await buttonStack1.FadeTo(0, (uint)App.AnimationSpeed, Easing.SinIn);
+
+            if (isRegisteredUser)
+            {
+                RegisterXaml register = new RegisterXaml();
+				register.isUpdate = true;
+
+				await Navigation.PushAsync(register);
+            }
+            else
+            {
+                HomeXaml home = new HomeXaml();
+                await Navigation.PushAsync(home);
+            }
+
+		}
+    }
+}
