@@ -1,5 +1,4 @@
 using System;
-using PokeNotifier.Models;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using Plugin.Geolocator;

@@ -7,6 +7,7 @@ using PokeNotifier;
 using PokeNotifier.AppResources;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
+using Position = Xamarin.Forms.GoogleMaps.Position;
 
 namespace PokeNotifier {
 	public partial class PokeLuresXaml : ContentPage {

@@ -63,5 +63,39 @@ namespace PokeNotifier
             }
 
 		}
+
+		async void loginClicked(object sender, EventArgs e)
+		{
+			await Navigation.PushAsync(new LoginXaml());
+		}
+
+		// The Facebook page reports through its static events, so they are handled only while it
+		// is open.
+		async void fbLoginClicked(object sender, EventArgs e)
+		{
+			FBLoginPage.LoginSucceeded += fbLoginSucceeded;
+			FBLoginPage.LoginCancelled += fbLoginCancelled;
+			await Navigation.PushModalAsync(new FBLoginPage());
+		}
+
+		void stopFBLogin()
+		{
+			FBLoginPage.LoginSucceeded -= fbLoginSucceeded;
+			FBLoginPage.LoginCancelled -= fbLoginCancelled;
+		}
+
+		async void fbLoginSucceeded(object sender, EventArgs e)
+		{
+			stopFBLogin();
+			await Navigation.PopModalAsync();
+			Constants.setGym(App.ParseManager.getCurrentUser().team);
+			await Navigation.PushAsync(new HomeXaml());
+		}
+
+		async void fbLoginCancelled(object sender, EventArgs e)
+		{
+			stopFBLogin();
+			await Navigation.PopModalAsync();
+		}
     }
 }

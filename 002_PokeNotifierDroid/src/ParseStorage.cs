@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using Android.Accounts;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using FormsPlugin.Iconize;
-using Plugin.CurrentActivity;
-using Android.Graphics;
 using RestSharp;
 using Parse;
 
@@ -133,7 +130,7 @@ namespace PokeNotifier.Droid
 			Guid g = Guid.NewGuid();
 			string anonId = g.ToString ();
 
-			var client = new RestClient ("https://api.parse.com/1/users");
+			var client = new RestClient (Constants.ParseServer + "/users");
 			var anonUserRequest = new RestRequest ();
 			anonUserRequest.AddHeader ("X-Parse-Application-Id", Constants.ApplicationId);
 			anonUserRequest.AddHeader ("X-Parse-REST-API-Key", Constants.RestKey);
@@ -231,13 +228,16 @@ namespace PokeNotifier.Droid
 		}
 
 		/// <summary>
-		/// Coordinates are not read back, so locations returned from here carry no latitude or
-		/// longitude.
+		/// The stored coordinates are read back, so activating a location puts its real place in
+		/// the settings and saving it again keeps that place.
 		/// </summary>
 		static Location FromParseLocationObject(ParseObject po){
+			ParseGeoPoint p = (ParseGeoPoint)po ["coordinates"];
 			Location location = new Location {
 				id = po.ObjectId, 
 				name = Convert.ToString (po ["name"]),
+				latitude = p.Latitude,
+				longitude = p.Longitude,
 				active = Convert.ToBoolean (po ["active"])
 			};
 			return location;
@@ -352,7 +352,8 @@ namespace PokeNotifier.Droid
 		}
 
 		public async Task<Lure> GetLureAsync(string id){
-			return new Lure ();
+			var query = ParseObject.GetQuery ("Lure").WhereEqualTo ("objectId", id).Include ("user");
+			return ParseStorage.FromParseLureObject (await query.FirstAsync ());
 		}
 
 		ParseObject ToParseGymObject(Gym gym){
@@ -413,7 +414,8 @@ namespace PokeNotifier.Droid
 		}
 
 		public async Task<Gym> GetGymAsync(string id){
-			return new Gym ();
+			var query = ParseObject.GetQuery ("Gym").WhereEqualTo ("objectId", id).Include ("user");
+			return ParseStorage.FromParseGymObject (await query.FirstAsync ());
 		}
 
 		public async Task SaveGymAsync(Gym gym){
@@ -472,7 +474,7 @@ namespace PokeNotifier.Droid
 		}
 
 		public async Task<List<MapPin>> getMapPins(Pos region, bool lureOnly){
-			var client = new RestClient ("http://www.mapservice.example/pokemap/index.php");
+			var client = new RestClient (Constants.MapService);
 
 			var request = new RestRequest ();
 			request.Method = Method.GET;
