@@ -143,7 +143,7 @@ namespace PokeNotifier.Droid
 			// The user is only taken on when the reply carries a session token and echoes no
 			// authData; any other reply, including a failed request, leaves the current user
 			// unchanged and returns false.
-			if (response.Data.authData == null && response.Data.sessionToken != null) {
+			if (response.Data?.authData == null && response.Data?.sessionToken != null) {
 				await ParseUser.BecomeAsync (response.Data.sessionToken);
 				return true;
 			} else {
