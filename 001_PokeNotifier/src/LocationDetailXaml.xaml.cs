@@ -57,7 +57,7 @@ namespace PokeNotifier
         {
             if (!CrossGeolocator.Current.IsGeolocationAvailable || !CrossGeolocator.Current.IsGeolocationEnabled)
             {
-                UserDialogs.Instance.Alert(AppResources.AppResources.LocDisTitle, AppResources.AppResources.LocDisText, AppResources.AppResources.Oke);
+                UserDialogs.Instance.Alert(AppResources.AppResources.LocDisText, AppResources.AppResources.LocDisTitle, AppResources.AppResources.Oke);
                 return;
             }
 			// Save stays disabled while the position is awaited, so repeated taps cannot start a

@@ -176,7 +176,7 @@ namespace PokeNotifier.Tests
         {
             var (phone, me, _) = await Open<LocationsXaml>("My locations", position: null);
             await SaveLocation(phone, "Nowhere");
-            await phone.Printed("Location disabled");
+            await phone.Printed("[alert] Location disabled: Turn on");
             Assert.Empty(await Locations(me));
             Assert.Equal("No active location", Settings.ActiveLocation);
         }
