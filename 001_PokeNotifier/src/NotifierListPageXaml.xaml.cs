@@ -12,6 +12,7 @@ namespace PokeNotifier
         public List<PokeCard> pokeCards;
         PokeCardList cards;
         public StackLayout stackLayout;
+        Action<PokeCard, string> hide;
 
         /// <summary>
         /// NotifierListPageXaml Constructor
@@ -90,9 +91,9 @@ namespace PokeNotifier
                     }
                 };
 
-                // The "Hide" subscription is made only after the cards are built, and it is
-                // removed in OnDisappearing.
-                MessagingCenter.Subscribe<PokeCard, string>(this, "Hide", (sender, arg) =>
+                // The "Hide" subscription is made only after the cards are built, it is removed
+                // in OnDisappearing and made again in OnAppearing.
+                hide = (sender, arg) =>
                 {
                     // Card positions in stackLayout are shifted by one, because child 0 is the
                     // location label. So the card at index i in cards.Cards is child i + 1.
@@ -117,7 +118,8 @@ namespace PokeNotifier
                     {
 
                     }
-                });
+                };
+                MessagingCenter.Subscribe(this, "Hide", hide);
 
                 Acr.UserDialogs.UserDialogs.Instance.ShowSuccess(AppResources.AppResources.notiDialogLoaded, 2000);
             }
@@ -136,9 +138,17 @@ namespace PokeNotifier
             MessagingCenter.Unsubscribe<PokeCard, string>(this, "Hide");
         }
 
+        /// <summary>
+        /// Back from the card details (a modal page), subscribe to "Hide" again
+        /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            if (hide != null)
+            {
+                MessagingCenter.Unsubscribe<PokeCard, string>(this, "Hide");
+                MessagingCenter.Subscribe(this, "Hide", hide);
+            }
         }
     }
 }

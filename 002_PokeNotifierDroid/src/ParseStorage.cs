@@ -81,7 +81,10 @@ namespace PokeNotifier.Droid
 
 		public async Task SaveWantedPokemonAsync (WantedPokemon pokemon)
 		{
-			await ToParseWantedPokemonObject(pokemon).SaveAsync();
+			ParseObject parsePokemon = ToParseWantedPokemonObject(pokemon);
+			await parsePokemon.SaveAsync();
+			// The new row's id goes back on the Pokémon, so switching it off again deletes that row.
+			pokemon.id = parsePokemon.ObjectId;
 		}
 
 		public async Task DeleteWantedPokemonAsync (WantedPokemon pokemon)
@@ -90,6 +93,8 @@ namespace PokeNotifier.Droid
 				// Deleting only needs the object id; a failure is written to the error log and not
 				// passed on to the caller.
 				await ToParseWantedPokemonObject(pokemon).DeleteAsync();
+				// Without its row the Pokémon has no id, so switching it on again saves a new row.
+				pokemon.id = String.Empty;
 			} catch (Exception e){
 				Console.Error.WriteLine ("\t\t\t\tERROR {0}", e.Message);
 			}

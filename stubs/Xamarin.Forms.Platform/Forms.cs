@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform (Forms.Init of Xamarin.Forms.Platform.Android):
 // the device services Xamarin.Forms asks the phone for, and the phone's alert dialog.
 using System;
+using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -60,8 +61,7 @@ namespace Xamarin.Forms
         // What the phone would open in its browser or maps app.
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[open] {uri}");
 
-        public IIsolatedStorageFile GetUserStoreForApplication() =>
-            throw new NotSupportedException("No isolated storage on this phone.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneStore();
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(0, 0));
@@ -157,6 +157,32 @@ namespace Xamarin.Forms
                 }
             }
         }
+    }
+
+    // The app's own files (UriImageSource keeps its image cache there): paths in the phone's
+    // storage folder, $PHONE_STORAGE read at each use, else ~/.phone-storage.
+    sealed class PhoneStore : IIsolatedStorageFile
+    {
+        static string Full(string path)
+        {
+            string root = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+            if (string.IsNullOrWhiteSpace(root))
+            {
+                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".phone-storage");
+            }
+            return Path.Combine(root, path);
+        }
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+            OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     sealed class PhoneInfo : DeviceInfo
