@@ -11,7 +11,7 @@ mkdir -p "$PARSE_LOGS_FOLDER"
 healthy() { curl -fsS -m 2 "$HEALTH" >/dev/null 2>&1; }
 if healthy; then echo "parse-server already answers at $HEALTH"; exit 0; fi
 
-if [ ! -f /usr/share/postgresql/15/extension/postgis.control ] || ! command -v curl >/dev/null; then
+if ! dpkg -s postgresql-15-postgis-3 >/dev/null 2>&1 || ! command -v curl >/dev/null; then
     echo "installing postgresql-15-postgis-3 (log: $LOGS/apt.log)"
     export DEBIAN_FRONTEND=noninteractive
     { apt-get update && apt-get install -y postgresql-15 postgresql-15-postgis-3 curl; } >"$LOGS/apt.log" 2>&1
