@@ -5,14 +5,14 @@ using Xamarin.Forms;
 namespace PokeNotifier.Tests
 {
     /// <summary>
-    /// A phone whose active location is a random spot of the open South Pacific, far from Berlin
-    /// and from other tests' spots; gyms and lures are posted there through ParseManager by the
+    /// A phone whose active location is a random spot of the globe, so that other tests' and
+    /// earlier runs' rows are almost never within reach of it; gyms and lures are posted there through ParseManager by the
     /// user signed in last, and the feed is opened from home as a person does.
     /// </summary>
     public class Feed
     {
         static readonly Random random = new Random();
-        public readonly double Lat = -55 + random.NextDouble() * 25, Lng = -150 + random.NextDouble() * 40;
+        public readonly double Lat = -60 + random.NextDouble() * 120, Lng = -170 + random.NextDouble() * 340;
         public readonly Phone Phone;
 
         public Feed()
