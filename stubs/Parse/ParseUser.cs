@@ -107,8 +107,8 @@ public class ParseInstallation : ParseObject
     }
 }
 
-// An object kept in a file of the phone's storage folder (PHONE_STORAGE, read at each access; by
-// default ~/.phone-storage), the same instance while that folder stays the same.
+// An object kept in a file of the phone's storage folder (PCLStorage's LocalStorage, read at each
+// access), the same instance while that folder stays the same.
 internal sealed class Kept<T> where T : ParseObject
 {
     readonly object gate = new object();
@@ -123,9 +123,7 @@ internal sealed class Kept<T> where T : ParseObject
         this.load = load;
     }
 
-    static string Folder => Environment.GetEnvironmentVariable("PHONE_STORAGE") is string folder && folder != ""
-        ? folder
-        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".phone-storage");
+    static string Folder => PCLStorage.FileSystem.Current.LocalStorage.Path;
 
     string FilePath => Path.Combine(folder, "parse", file);
 

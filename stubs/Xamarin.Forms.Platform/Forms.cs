@@ -160,18 +160,10 @@ namespace Xamarin.Forms
     }
 
     // The app's own files (UriImageSource keeps its image cache there): paths in the phone's
-    // storage folder, $PHONE_STORAGE read at each use, else ~/.phone-storage.
+    // storage folder, PCLStorage's LocalStorage.
     sealed class PhoneStore : IIsolatedStorageFile
     {
-        static string Full(string path)
-        {
-            string root = Environment.GetEnvironmentVariable("PHONE_STORAGE");
-            if (string.IsNullOrWhiteSpace(root))
-            {
-                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".phone-storage");
-            }
-            return Path.Combine(root, path);
-        }
+        static string Full(string path) => Path.Combine(PCLStorage.FileSystem.Current.LocalStorage.Path, path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
         public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
