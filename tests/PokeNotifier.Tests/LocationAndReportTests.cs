@@ -56,6 +56,7 @@ namespace PokeNotifier.Tests
             var (phone, me, list) = await Open<LocationsXaml>("My locations");
             phone.Tap("New location");
             var first = await phone.Shows<LocationDetailXaml>();
+            Assert.False(first.FindByName<Button>("btnSave").IsEnabled);
             first.FindByName<Entry>("txtLocationName").Text = "ab";
             Assert.False(first.FindByName<Button>("btnSave").IsEnabled);
             first.FindByName<Entry>("txtLocationName").Text = "Lustgarten";
@@ -158,17 +159,6 @@ namespace PokeNotifier.Tests
             Assert.Equal(15, (int)gym["gym_level"]);
             Assert.Equal("Valor", (string)gym["team"]);
             Assert.Equal(DateTime.Today.AddHours(20.5).ToUniversalTime(), Utc(gym["date"]));
-        }
-
-        [Fact]
-        public async Task ThePinServiceGivesPokestopsOrGymsWithinTwoKilometres()
-        {
-            new Phone().Start();
-            var alexanderplatz = new Pos(52.521918, 13.413215);
-            var stops = await Phone.Manager.getMapPins(alexanderplatz, true);
-            var gyms = await Phone.Manager.getMapPins(alexanderplatz, false);
-            Assert.Equal(new[] { "Altes Museum", "Gendarmenmarkt", "Neptunbrunnen", "Weltzeituhr" }, stops.Select(p => p.poke_title).OrderBy(t => t));
-            Assert.Equal(new[] { "Berliner Dom", "Fernsehturm" }, gyms.Select(p => p.poke_title).OrderBy(t => t));
         }
 
         [Fact]

@@ -8,19 +8,18 @@ namespace PokeNotifier.Tests
     public class StartTests
     {
         [Fact]
-        public async Task OpensStartWithoutSessionAndHomeWithTheTeamOnceOneIsStored()
+        public void OpensStartWithoutSessionAndHomeWithTheTeamChosenAtSignUp()
         {
             var phone = new Phone();
-            Assert.Contains("[page] StartXaml", phone.RunStart(""));
-
-            phone.Start();
-            await Phone.SignUp("Mystic");
-            Assert.Contains("[page] HomeXaml", phone.RunStart(""));
+            string signUp = phone.RunStart("Sign up\n1=" + Phone.NewName() + "\n2=Instinct\nSave\n");
+            Assert.StartsWith("[page] StartXaml", signUp);
+            Assert.Contains("[page] HomeXaml", signUp);
+            Assert.StartsWith("[page] HomeXaml", phone.RunStart(""));
 
             Constants.setGym(null);
             phone.Start();
             Assert.IsType<HomeXaml>(phone.Page);
-            Assert.Equal("Mystic", Constants.myTeam);
+            Assert.Equal("Instinct", Constants.myTeam);
         }
 
         [Fact]
