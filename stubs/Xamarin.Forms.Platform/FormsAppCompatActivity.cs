@@ -1,8 +1,10 @@
 // Stand-in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that holds the
-// app and shows its pages, giving them Appearing and Disappearing as Android's renderer does.
+// app and shows its pages, giving them Appearing and Disappearing as Android's renderer does, and
+// takes the back key.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -13,6 +15,9 @@ namespace Xamarin.Forms.Platform.Android
         Page shownLeaf;
 
         public Application Application { get; private set; }
+
+        // True once the activity has finished: the app is closed.
+        public bool IsFinishing { get; private set; }
 
         // The top modal page if any, else MainPage; of a NavigationPage, its current page.
         public Page VisiblePage => Leaf(Top());
@@ -34,6 +39,26 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Show();
             }
+        }
+
+        // Android calls this when the back key is pressed. As Forms' platform does, the page shown
+        // is sent the press first (a NavigationPage pops its current page); if nothing took it, an
+        // open modal page is popped; else the activity finishes, as Android closes the app.
+        public void OnBackPressed()
+        {
+            // A modal page pops itself through the thread's synchronization context, which
+            // Android's UI thread always has.
+            SynchronizationContext.SetSynchronizationContext(SynchronizationContext.Current ?? new SynchronizationContext());
+            if (Top()?.SendBackButtonPressed() == true)
+            {
+                return;
+            }
+            if (Application?.NavigationProxy.ModalStack.Count > 0)
+            {
+                Application.NavigationProxy.PopModalAsync();
+                return;
+            }
+            IsFinishing = true;
         }
 
         Page Top()

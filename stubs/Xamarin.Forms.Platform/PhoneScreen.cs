@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen and touch (the renderer's and the device's part), on the console: it
 // prints what the page shown holds, numbering what a person can act on, and plays each input line as
-// a touch: a button's or toolbar item's text taps it, "n" acts on thing n, "n=value" gives it a value.
+// a touch: a button's or toolbar item's text taps it, "n" acts on thing n, "n=value" gives it a value,
+// "back" presses the back key.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,10 +21,14 @@ namespace Xamarin.Forms.Platform.Android
             List<object> things = Print(activity.VisiblePage, new List<object>(), true);
             for (string line; (line = input.ReadLine()?.Trim()) != null;)
             {
-                if (!Play(line, things, activity.VisiblePage))
+                if (!Play(line, things, activity))
                 {
                     Console.WriteLine("[no action] " + line);
                     continue;
+                }
+                if (activity.IsFinishing)
+                {
+                    return;
                 }
                 // The page's work (server calls, animations) is given time before the screen is read.
                 Thread.Sleep(3000);
@@ -31,10 +36,10 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static bool Play(string line, List<object> things, Page page) =>
-            int.TryParse(line.Split('=')[0], out int n) && n >= 1 && n <= things.Count
+        static bool Play(string line, List<object> things, FormsAppCompatActivity activity) =>
+            line == "back" ? Done(activity.OnBackPressed) : int.TryParse(line.Split('=')[0], out int n) && n >= 1 && n <= things.Count
                 ? (line.Contains("=") ? Give(things[n - 1], line.Substring(line.IndexOf('=') + 1)) : Act(things[n - 1]))
-                : Act(Shown(page).FirstOrDefault(e => (e as Button)?.Text == line || (e as ToolbarItem)?.Text == line));
+                : Act(Shown(activity.VisiblePage).FirstOrDefault(e => (e as Button)?.Text == line || (e as ToolbarItem)?.Text == line));
 
         static bool Act(object thing) => thing switch
         {
@@ -57,6 +62,7 @@ namespace Xamarin.Forms.Platform.Android
                 Choice choice when choice.Children.Any(o => o.Text == value) => Done(() => choice.SelectedSegment = choice.Children.ToList().FindIndex(o => o.Text == value)),
                 DatePicker date when DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime day) => Done(() => date.Date = day),
                 TimePicker time when TimeSpan.TryParseExact(value, @"hh\:mm", CultureInfo.InvariantCulture, out TimeSpan clock) => Done(() => time.Time = clock),
+                ValueTuple<Map, Pin> pin when pin.Item2.IsDraggable && point.Length == 2 && !point.Any(double.IsNaN) => Done(() => pin.Item1.SendPinDragEnd(pin.Item2, new Position(point[0], point[1]))),
                 Map map when point.Length == 2 && !point.Any(double.IsNaN) => Done(() => map.SendMapClicked(new Position(point[0], point[1]))),
                 _ => false
             };
