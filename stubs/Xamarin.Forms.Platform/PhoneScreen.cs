@@ -55,6 +55,7 @@ namespace Xamarin.Forms.Platform.Android
         static bool Give(object thing, string value)
         {
             double[] point = value.Split(',').Select(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            Position? at = point.Length == 2 && !point.Any(double.IsNaN) ? new Position(point[0], point[1]) : (Position?)null;
             return thing switch
             {
                 Entry entry => Done(() => entry.Text = value),
@@ -62,8 +63,8 @@ namespace Xamarin.Forms.Platform.Android
                 Choice choice when choice.Children.Any(o => o.Text == value) => Done(() => choice.SelectedSegment = choice.Children.ToList().FindIndex(o => o.Text == value)),
                 DatePicker date when DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime day) => Done(() => date.Date = day),
                 TimePicker time when TimeSpan.TryParseExact(value, @"hh\:mm", CultureInfo.InvariantCulture, out TimeSpan clock) => Done(() => time.Time = clock),
-                ValueTuple<Map, Pin> pin when pin.Item2.IsDraggable && point.Length == 2 && !point.Any(double.IsNaN) => Done(() => pin.Item1.SendPinDragEnd(pin.Item2, new Position(point[0], point[1]))),
-                Map map when point.Length == 2 && !point.Any(double.IsNaN) => Done(() => map.SendMapClicked(new Position(point[0], point[1]))),
+                ValueTuple<Map, Pin> pin when pin.Item2.IsDraggable && at != null => Done(() => pin.Item1.SendPinDragEnd(pin.Item2, at.Value)),
+                Map map when at != null => Done(() => map.SendMapClicked(at.Value)),
                 _ => false
             };
         }
