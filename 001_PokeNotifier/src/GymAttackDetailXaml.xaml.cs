@@ -34,7 +34,13 @@ namespace PokeNotifier {
       gym.gym_level = GymLevelPicker.SelectedIndex + 1;
       // Stored in UTC; converted back to local time below for the share title.
       gym.date = inputDate.ToUniversalTime();
-      await App.ParseManager.SaveGymAsync(gym);
+      // A gym attack that can't be saved shows the error in the loading dialog's place.
+      try {
+        await App.ParseManager.SaveGymAsync(gym);
+      } catch (Exception exe) {
+        UserDialogs.Instance.ShowError(exe.Message, 2000);
+        return;
+      }
       UserDialogs.Instance.ShowSuccess(AppResources.AppResources.NotifiedSuccess);
       
       string result = await UserDialogs.Instance.ActionSheetAsync(AppResources.AppResources.AfterNotifiedAction, AppResources.AppResources.GoBack, AppResources.AppResources.Share);

@@ -80,11 +80,13 @@ namespace PokeNotifier {
 
 
     async void showStops(Position gregion) {
+      // Set as a load starts, so the initial load, a position change or a map tap adds no second
+      // set of pins; a failed load clears it, so later position changes or map taps try again.
+      if (objectsShowing) return;
+      objectsShowing = true;
       UserDialogs.Instance.Loading(AppResources.AppResources.gymLoadingDialog, null, null, true);
       try {
         Pos pos = new Pos(gregion.Latitude, gregion.Longitude);
-        // Each call adds pins without removing earlier ones, so repeated calls before
-        // objectsShowing is set can stack duplicate pins.
         List<MapPin> nearbyPins = await App.ParseManager.getMapPins(pos, false);
         foreach (MapPin pin in nearbyPins) {
           Position ppos = new Position(pin.poke_lat, pin.poke_lng);
@@ -95,14 +97,12 @@ namespace PokeNotifier {
 
           this.map.Pins.Add(stop);
         }
-        // Set only after a successful load; on failure later position changes or map taps try
-        // again.
-        objectsShowing = true;
         UserDialogs.Instance.ShowSuccess(AppResources.AppResources.gymLoadedDialog);
         UserDialogs.Instance.Toast(AppResources.AppResources.gymLoadedToast, TimeSpan.FromSeconds(4));
 
 
       } catch {
+        objectsShowing = false;
         UserDialogs.Instance.ShowError(AppResources.AppResources.gymLoadErrorDialog);
         UserDialogs.Instance.Toast(AppResources.AppResources.gymFailedToast, TimeSpan.FromSeconds(4));
       }
@@ -120,10 +120,14 @@ namespace PokeNotifier {
 
     async void Handle_MapClicked(object sender, MapClickedEventArgs e) {
       // A tap also retries loading gyms around the device position while none have loaded yet.
+      // A position that fails or takes over 10 s leaves the gyms unloaded, and the tap still
+      // chooses its point.
       if (CrossGeolocator.Current.IsGeolocationEnabled && !objectsShowing) {
-        Plugin.Geolocator.Abstractions.Position mPosition = await CrossGeolocator.Current.GetPositionAsync(-1);
-        Position position = new Position(mPosition.Latitude, mPosition.Longitude);
-        showStops(position);
+        try {
+          Plugin.Geolocator.Abstractions.Position mPosition = await CrossGeolocator.Current.GetPositionAsync(10000);
+          Position position = new Position(mPosition.Latitude, mPosition.Longitude);
+          showStops(position);
+        } catch { }
       }
       // The tapped point becomes the gym location even when the gym load above is still running.
       _pokeGym.Position = e.Point;

@@ -70,8 +70,19 @@ namespace PokeNotifier
             // Plugin.Geolocator takes this accuracy in metres.
             locator.DesiredAccuracy = 50;
 
-            // A timeout of -1 waits for a fix with no time limit.
-            var position = await locator.GetPositionAsync(-1, null, false);
+            // A timeout of -1 waits for a fix with no time limit. A position that can't be had
+            // saves nothing: the error shows in the loading dialog's place and Save takes taps again.
+            Position position;
+            try
+            {
+                position = await locator.GetPositionAsync(-1, null, false);
+            }
+            catch
+            {
+                UserDialogs.Instance.ShowError(AppResources.AppResources.LocDisText, 2000);
+                btnSave.IsEnabled = true;
+                return;
+            }
 			location = (Location)this.BindingContext;
 			location.name = txtLocationName.Text;
 			location.latitude = position.Latitude;
@@ -80,35 +91,53 @@ namespace PokeNotifier
 			setSettingsLocation(location);
 			// Every stored location is deactivated before this one is saved, so the saved location
 			// ends up the only active one. Saving first would let this call switch it off again.
-			await App.ParseManager.DeactivateAllLocations();
-			await App.ParseManager.SaveLocationAsync(location);
+			// When the server can't be reached, its error shows and Save takes taps again.
+			try
+			{
+				await App.ParseManager.DeactivateAllLocations();
+				await App.ParseManager.SaveLocationAsync(location);
+			}
+			catch (Exception exe)
+			{
+				UserDialogs.Instance.ShowError(exe.Message, 2000);
+				btnSave.IsEnabled = true;
+				return;
+			}
 			UserDialogs.Instance.ShowSuccess(AppResources.AppResources.locSavedDialog, 2000);
         }
 
         async void activateLocation(object sender, EventArgs e)
         {
-			// This runs before either branch, so switching this location off also leaves every
-			// other location inactive.
-			await App.ParseManager.DeactivateAllLocations();
+            // When the server can't be reached, its error shows in the dialog's place.
+            try
+            {
+				// This runs before either branch, so switching this location off also leaves every
+				// other location inactive.
+				await App.ParseManager.DeactivateAllLocations();
 
-			if (!location.active)     
-            {
-                UserDialogs.Instance.Loading(AppResources.AppResources.locActivatingDialog, null, null, true, null);
-                location.active = true;
-                await App.ParseManager.SaveLocationAsync(location);
-                setSettingsLocation(location);
-                UserDialogs.Instance.ShowSuccess(AppResources.AppResources.Activated, 2000);
-                btnActivate.Text = AppResources.AppResources.DeActivate;
+				if (!location.active)     
+                {
+                    UserDialogs.Instance.Loading(AppResources.AppResources.locActivatingDialog, null, null, true, null);
+                    location.active = true;
+                    await App.ParseManager.SaveLocationAsync(location);
+                    setSettingsLocation(location);
+                    UserDialogs.Instance.ShowSuccess(AppResources.AppResources.Activated, 2000);
+                    btnActivate.Text = AppResources.AppResources.DeActivate;
+                }
+                else
+                {
+                    UserDialogs.Instance.Loading(AppResources.AppResources.locDeactivatingDialog, null, null, true, null);
+                    location.active = false;
+                    // The settings are cleared before the deactivated state is saved.
+                    setSettingsLocation();
+                    await App.ParseManager.SaveLocationAsync(location);
+                    UserDialogs.Instance.ShowSuccess(AppResources.AppResources.DeActivated, 2000);
+                    btnActivate.Text = AppResources.AppResources.Activate;
+                }
             }
-            else
+            catch (Exception exe)
             {
-                UserDialogs.Instance.Loading(AppResources.AppResources.locDeactivatingDialog, null, null, true, null);
-                location.active = false;
-                // The settings are cleared before the deactivated state is saved.
-                setSettingsLocation();
-                await App.ParseManager.SaveLocationAsync(location);
-                UserDialogs.Instance.ShowSuccess(AppResources.AppResources.DeActivated, 2000);
-                btnActivate.Text = AppResources.AppResources.Activate;
+                UserDialogs.Instance.ShowError(exe.Message, 2000);
             }
         }
 
@@ -134,9 +163,9 @@ namespace PokeNotifier
 
         public async void removeLocation(object sender, EventArgs e)
         {
-            // Settings are cleared before the delete, so the removed location is no longer kept as
-            // the active one in settings.
-            setSettingsLocation();
+            // Settings are cleared before the delete when the removed location is the active one, so
+            // it is no longer kept as the active one in settings; another active location stays.
+            if (location.active) setSettingsLocation();
             await App.ParseManager.DeleteLocationAsync(location);
             await DisplayAlert(AppResources.AppResources.Done, AppResources.AppResources.locRemovedText, AppResources.AppResources.Oke);
             await Navigation.PopAsync();

@@ -11,10 +11,13 @@ namespace PokeNotifier
         }
         public void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            // A null here opens that same empty page.
+            // The selection is cleared once the page is opened, so the same row can be tapped again;
+            // clearing it brings a null here, which opens nothing.
             Location x = e.SelectedItem as Location;
+            if (x == null) return;
             LocationDetailXaml ma = new LocationDetailXaml(x);
             Navigation.PushAsync(ma);
+            listview.SelectedItem = null;
         }
 
         public void NavToAdd(object sender, System.EventArgs e)
@@ -25,13 +28,21 @@ namespace PokeNotifier
         }
 
         /// <summary>
-        /// Runs on every appearance, so coming back from a detail page reloads the list.
+        /// Runs on every appearance, so coming back from a detail page reloads the list. When the
+        /// server can't be reached, its error shows and the list stays as it was.
         /// </summary>
         protected async override void OnAppearing()
         {
             base.OnAppearing();
             ListView list = listview;
-            list.ItemsSource = (await App.ParseManager.GetAllLocationsAsync());
+            try
+            {
+                list.ItemsSource = (await App.ParseManager.GetAllLocationsAsync());
+            }
+            catch (System.Exception exe)
+            {
+                Acr.UserDialogs.UserDialogs.Instance.ShowError(exe.Message, 2000);
+            }
             list = null;
             loadingView.IsRunning = false;
             loadingView.IsEnabled = false;

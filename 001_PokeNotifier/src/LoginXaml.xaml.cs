@@ -70,7 +70,9 @@ namespace PokeNotifier
 
         protected override async void OnAppearing()
         {
-            // There is a 300 ms pause before the scale-ins, which run in sequence.
+            // Logging in faded them out, so coming back shows them again. There is a 300 ms pause
+            // before the scale-ins, which run in sequence.
+            aliasBox.Opacity = buttonStack.Opacity = 1;
             await Task.Delay(300);
 
             await aliasBox.ScaleTo(1.0, (uint)App.AnimationSpeed, Easing.SinIn);

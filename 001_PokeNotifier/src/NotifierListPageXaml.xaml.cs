@@ -99,6 +99,8 @@ namespace PokeNotifier
                     // location label. So the card at index i in cards.Cards is child i + 1.
                     var index = cards.Cards.Select((c, i) => new { PokeCard = c, Index = i }).Where(x => x.PokeCard.id == arg).Select(x => x.Index).FirstOrDefault();
                     var card = cards.Cards.Where(itm => itm.id == arg).FirstOrDefault();
+                    // An id that is no longer in the list (a card already removed) removes nothing.
+                    if (card == null) return;
 
                     try
                     {

@@ -53,7 +53,18 @@ namespace PokeNotifier
             // Stored in UTC; index 4 means a lure lasting 5 minutes.
             lure.exp_date = uniNow.AddMinutes(TimeLeftPicker.SelectedIndex + 1);
 
-            await App.ParseManager.SaveLureAsync(lure);
+            // A lure that can't be saved shows the error in the loading dialog's place, and notify
+            // takes taps again.
+            try
+            {
+                await App.ParseManager.SaveLureAsync(lure);
+            }
+            catch (Exception exe)
+            {
+                UserDialogs.Instance.ShowError(exe.Message, 2000);
+                btn_notify.IsEnabled = true;
+                return;
+            }
 
             UserDialogs.Instance.ShowSuccess(AppResources.AppResources.NotifiedSuccess, 2000);
 

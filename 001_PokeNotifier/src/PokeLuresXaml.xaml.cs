@@ -26,7 +26,7 @@ namespace PokeNotifier {
 		/// </summary>
 		bool firstTime { get; set; }
 		/// <summary>
-		/// Set once stops have loaded; map taps then stop reloading them.
+		/// Set as stops start loading; map taps then stop reloading them.
 		/// </summary>
 		bool objectsShowing { get; set; }
 
@@ -99,11 +99,13 @@ namespace PokeNotifier {
 			}
 		}
 		private async void showStops(Xamarin.Forms.GoogleMaps.Position gregion) {
+			// Set as a load starts, so a second call meanwhile adds no second set of stops; a failed
+			// load clears it, so the next map tap tries again.
+			if (objectsShowing) return;
+			objectsShowing = true;
 			Acr.UserDialogs.UserDialogs.Instance.Loading(AppResources.AppResources.lureLoadingDialog);
 			try {
 				Pos pos = new Pos (gregion.Latitude, gregion.Longitude);
-				// Each call adds pins without clearing the old ones, so loading again duplicates
-				// stops.
 				List<MapPin> pokeStops = await App.ParseManager.getMapPins(pos, true);
 				foreach (MapPin pokeStop in pokeStops) {
 					var position = new Position(pokeStop.poke_lat, pokeStop.poke_lng);
@@ -115,12 +117,11 @@ namespace PokeNotifier {
 					};
 					map.Pins.Add (pin);
 				}
-				// Set only on success, so a failed load lets the next map tap try again.
-				objectsShowing = true;
 				Acr.UserDialogs.UserDialogs.Instance.ShowSuccess(AppResources.AppResources.lureLoadedDialog,2000);
 				Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.AppResources.lureLoadedToast, TimeSpan.FromSeconds(4));
 
 			} catch {
+				objectsShowing = false;
 				Acr.UserDialogs.UserDialogs.Instance.ShowError(AppResources.AppResources.lureLoadErrorDialog,2000);
 				Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.AppResources.lureFailedToast, TimeSpan.FromSeconds(4));
 			}
@@ -132,15 +133,20 @@ namespace PokeNotifier {
 		}
 		async void Handle_MapClicked (object sender, MapClickedEventArgs e)
 		{
-			// Retries loading stops from the device position while none have been loaded.
+			// Retries loading stops from the device position while none have been loaded. A
+			// position that fails or takes over 10 s leaves them unloaded, and the tap still picks
+			// its point.
 			if (CrossGeolocator.Current.IsGeolocationEnabled && !objectsShowing) {
-				IGeolocator locator = CrossGeolocator.Current;
-				Plugin.Geolocator.Abstractions.Position position = await locator.GetPositionAsync ();
-				Xamarin.Forms.GoogleMaps.Position gregion = new Position (position.Latitude, position.Longitude);
-				showStops (gregion);
+				try {
+					IGeolocator locator = CrossGeolocator.Current;
+					Plugin.Geolocator.Abstractions.Position position = await locator.GetPositionAsync (10000);
+					Xamarin.Forms.GoogleMaps.Position gregion = new Position (position.Latitude, position.Longitude);
+					showStops (gregion);
+				} catch {
+				}
 			}
 
-			// The picked point moves even if the stop reload above was skipped or is still
+			// The picked point moves even if the stop reload above was skipped, failed or is still
 			// running.
 			_pokeLure.Position = e.Point;
 			lure.latitude = e.Point.Latitude;

@@ -25,8 +25,9 @@ namespace PokeNotifier
 
 		protected override async void OnAppearing()
         {
-			// There is a 300 ms pause, then each element scales in only after the previous one has
-			// finished.
+			// Signing up faded them out, so coming back shows them again. There is a 300 ms pause,
+			// then each element scales in only after the previous one has finished.
+			label1.Opacity = label2.Opacity = buttonStack1.Opacity = 1;
 			await Task.Delay(300);
 
 			await label1.ScaleTo(1.0, (uint)App.AnimationSpeed, Easing.SinIn);

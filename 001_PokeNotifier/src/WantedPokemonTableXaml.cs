@@ -15,8 +15,16 @@ namespace PokeNotifier
 	        base.OnAppearing();
 
 	        // Runs on every appearance, so the list is fetched again after navigating back. The
-	        // spinner stops only once the fetch finishes.
-	        listview.ItemsSource = await App.ParseManager.GetWantedPokemonsAsync();
+	        // spinner stops only once the fetch finishes; when the server can't be reached, its
+	        // error shows and the list stays as it was.
+	        try
+	        {
+	            listview.ItemsSource = await App.ParseManager.GetWantedPokemonsAsync();
+	        }
+	        catch (Exception exe)
+	        {
+	            Acr.UserDialogs.UserDialogs.Instance.ShowError(exe.Message, 2000);
+	        }
             loadingView.IsRunning = false;
 	        loadingView.IsEnabled = false;
 	        
@@ -31,7 +39,15 @@ namespace PokeNotifier
 
             if (wp.tracked)
             {
-                await App.ParseManager.SaveWantedPokemon(wp);
+                // When the server can't be reached, its error shows and nothing is saved.
+                try
+                {
+                    await App.ParseManager.SaveWantedPokemon(wp);
+                }
+                catch (Exception exe)
+                {
+                    Acr.UserDialogs.UserDialogs.Instance.ShowError(exe.Message, 2000);
+                }
             }
             else
             {

@@ -60,9 +60,11 @@ namespace PokeNotifier.Tests
             first.FindByName<Entry>("txtLocationName").Text = "ab";
             Assert.False(first.FindByName<Button>("btnSave").IsEnabled);
             first.FindByName<Entry>("txtLocationName").Text = "Lustgarten";
+            await phone.WithoutServer(() => phone.Tap("Save"));
+            await Phone.Until(() => first.FindByName<Button>("btnSave").IsEnabled, "Save back");
             phone.Tap("Save");
             await Printed(phone, "[success] Location saved", 1);
-            await first.Navigation.PopAsync();
+            await phone.WithoutServer(() => first.Navigation.PopAsync());
 
             Environment.SetEnvironmentVariable("PHONE_POSITION", Alexanderplatz);
             await SaveLocation(phone, "Alex");
@@ -83,6 +85,9 @@ namespace PokeNotifier.Tests
             await Phone.Until(() => (listview.ItemsSource as List<Location>)?.Count == 2, "both in the list");
             listview.SelectedItem = ((List<Location>)listview.ItemsSource).Single(l => l.name == "Lustgarten");
             await phone.Shows<LocationDetailXaml>();
+            Assert.Null(listview.SelectedItem);
+            await phone.WithoutServer(() => phone.Tap("Activate"));
+            await Phone.Until(() => phone.Page.FindByName<Button>("btnActivate").IsEnabled, "Activate back");
             phone.Tap("Activate");
             await phone.Printed("[success] Activated");
             Assert.Equal("Lustgarten", Settings.ActiveLocation);
@@ -102,6 +107,17 @@ namespace PokeNotifier.Tests
             await phone.Printed("[alert] Done: The location was removed.");
             await phone.Shows<LocationsXaml>();
             Assert.Equal("Alex", (string)(await Locations(me)).Single()["name"]);
+
+            // Removing a location that is not the active one leaves the active one in settings.
+            await SaveLocation(phone, "Dom");
+            await Printed(phone, "[success] Location saved", 3);
+            await phone.Page.Navigation.PopAsync();
+            await Phone.Until(() => (listview.ItemsSource as List<Location>)?.Any(l => l.name == "Dom") == true, "Dom in the list");
+            listview.SelectedItem = ((List<Location>)listview.ItemsSource).Single(l => l.name == "Alex");
+            await phone.Shows<LocationDetailXaml>();
+            phone.Tap("Remove");
+            await Printed(phone, "[alert] Done: The location was removed.", 2);
+            Assert.Equal("Dom", Settings.ActiveLocation);
         }
 
         [Fact]
@@ -120,6 +136,8 @@ namespace PokeNotifier.Tests
 
             var before = DateTime.UtcNow;
             minutes.SelectedIndex = 14;
+            await phone.WithoutServer(() => phone.Tap("Notify trainers"));
+            Assert.True(detail.FindByName<Button>("btn_notify").IsEnabled);
             phone.Tap("Notify trainers");
             await phone.Printed("[share] ");
             Assert.Contains("maps.google.com/maps?q=loc:52.5195,13.4065(Lure active until", phone.Output);
@@ -150,6 +168,8 @@ namespace PokeNotifier.Tests
             detail.FindByName<Picker>("GymLevelPicker").SelectedIndex = 14;
             detail.FindByName<DatePicker>("planDate").Date = DateTime.Today;
             detail.FindByName<TimePicker>("planTime").Time = new TimeSpan(20, 30, 0);
+            await phone.WithoutServer(() => phone.Tap("Notify trainers"));
+            await Phone.Until(() => detail.FindByName<Button>("btnNotify").IsEnabled, "the button back");
             phone.Tap("Notify trainers");
             await phone.Printed("[actionsheet] What next?");
             await phone.Shows<GymAttackXaml>();

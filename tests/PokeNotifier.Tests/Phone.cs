@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Parse;
 using PokeNotifier.Droid;
 using Xamarin.Forms;
 
@@ -65,6 +66,23 @@ namespace PokeNotifier.Tests
             return (T)Page;
         }
 
+        /// <summary>Does act while Parse Server can't be reached, until one more error of that shows; then reaches it again.</summary>
+        public async Task WithoutServer(Action act)
+        {
+            const string error = "[error] Parse Server can't be reached";
+            int shown = Output.Split(error).Length;
+            ParseClient.Initialize(Constants.ApplicationId, Constants.RestKey, "http://localhost:1/parse");
+            try
+            {
+                act();
+                await Until(() => Output.Split(error).Length > shown, "one more " + error + " in:\n" + Output);
+            }
+            finally
+            {
+                ParseClient.Initialize(Constants.ApplicationId, Constants.RestKey, Constants.ParseServer);
+            }
+        }
+
         public Task Printed(string line) => Until(() => Output.Contains(line), "the line " + line + " in:\n" + Output);
 
         public static IEnumerable<T> All<T>(Element root)
@@ -89,14 +107,28 @@ namespace PokeNotifier.Tests
         public static void Tap(View view) =>
             view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
 
+        static HttpClient Master()
+        {
+            var http = new HttpClient();
+            http.DefaultRequestHeaders.Add("X-Parse-Application-Id", Constants.ApplicationId);
+            http.DefaultRequestHeaders.Add("X-Parse-Master-Key", "PokeNotifierLocalMasterKey");
+            return http;
+        }
+
         /// <summary>The rows of a class on Parse Server that match where, read with the master key.</summary>
         public static async Task<JArray> Rows(string className, object where)
         {
-            using var http = new HttpClient();
-            http.DefaultRequestHeaders.Add("X-Parse-Application-Id", Constants.ApplicationId);
-            http.DefaultRequestHeaders.Add("X-Parse-Master-Key", "PokeNotifierLocalMasterKey");
+            using var http = Master();
             string url = Constants.ParseServer + "/classes/" + className + "?where=" + Uri.EscapeDataString(JsonConvert.SerializeObject(where));
             return (JArray)JObject.Parse(await http.GetStringAsync(url))["results"];
+        }
+
+        /// <summary>Sets fields of a row on Parse Server, with the master key.</summary>
+        public static async Task Update(string className, string id, object fields)
+        {
+            using var http = Master();
+            var body = new StringContent(JsonConvert.SerializeObject(fields), System.Text.Encoding.UTF8, "application/json");
+            (await http.PutAsync(Constants.ParseServer + "/classes/" + className + "/" + id, body)).EnsureSuccessStatusCode();
         }
 
         public static object Pointer(string userId) => new { __type = "Pointer", className = "_User", objectId = userId };

@@ -29,6 +29,7 @@ namespace PokeNotifier.Tests
             Assert.Equal(Constants.AllPokemons, items.Select(p => p.name));
             Assert.DoesNotContain(items, p => p.tracked);
 
+            await phone.WithoutServer(() => Switch(list, 1).IsToggled = true);
             var pikachu = Switch(list, 25);
             pikachu.IsToggled = true;
             Assert.Single(await Feed.Rows("WantedPokemon", mine, 1));
@@ -37,6 +38,8 @@ namespace PokeNotifier.Tests
             pikachu.IsToggled = true;
             Assert.Equal(25, (int)(await Feed.Rows("WantedPokemon", mine, 1)).Single()["pokemon_id"]);
 
+            await phone.Page.Navigation.PopAsync();
+            await phone.WithoutServer(() => phone.Tap("Wanted Pokémon"));
             await phone.Page.Navigation.PopAsync();
             list = await Wanted(phone);
             Assert.Equal(new[] { 25 }, list.ItemsSource.Cast<WantedPokemon>().Where(p => p.tracked).Select(p => p.pokemon_id));

@@ -12,7 +12,9 @@ namespace PokeNotifier.Helpers
   public static class Settings
   {
     /// <summary>
-    /// The stored keys are fixed strings; changing one makes earlier saved values unreachable.
+    /// The stored keys are fixed strings; changing one makes earlier saved values unreachable. The
+    /// active location's name is kept under activeLocationDefault whatever the phone's language; it
+    /// is the English text that was its key before, so a name saved on an English phone is found.
     /// </summary>
     private const string activeLocationDefault = "No active location";
     private const string activeLocationLatitudeKey = "latitude_key";
@@ -30,13 +32,13 @@ namespace PokeNotifier.Helpers
     {
       get
       {
-        // Getter and setter use the same resource string as the key, and the getter also returns
-        // it as the default.
-        return AppSettings.GetValueOrDefault<string>(AppResources.AppResources.noActiveLocation, AppResources.AppResources.noActiveLocation);
+        // Getter and setter use the same fixed key; the default is the resource string in the
+        // phone's language.
+        return AppSettings.GetValueOrDefault<string>(activeLocationDefault, AppResources.AppResources.noActiveLocation);
       }
       set
       {
-        AppSettings.AddOrUpdateValue<string>(AppResources.AppResources.noActiveLocation, value);
+        AppSettings.AddOrUpdateValue<string>(activeLocationDefault, value);
         // Subscribers must use the string sender type and the "LocChanged" message to receive the
         // new value.
         MessagingCenter.Send("LocChanged", "LocChanged", value); 
