@@ -119,8 +119,8 @@ namespace PokeNotifier.Droid
 			ParseUser user = ParseUser.CurrentUser;
 			user.Username = name;
 			user ["team"] = team;
-			// Every profile update sets points back to 0, as sign-up does.
-			user ["points"] = 0;
+			// A user without points starts at 0, as sign-up does; points already earned are kept.
+			if (user ["points"] == null) {  user ["points"] = 0; }
 			await user.SaveAsync ();
 
 			ParseInstallation installation = ParseInstallation.CurrentInstallation;

@@ -79,6 +79,19 @@ namespace PokeNotifier.Tests
         }
 
         [Fact]
+        public async Task UpdatingNameAndTeamKeepsThePointsEarned()
+        {
+            new Phone().Start();
+            var user = await Phone.SignUp("Valor");
+            string id = Phone.Manager.getCurrentUser().ID;
+            await Phone.Update("_User", id, new { points = 7 });
+            await Phone.Manager.LoginUserAsync(user.username, user.password);
+            await Phone.Manager.UpdateUserAsync(Phone.NewName(), "Mystic");
+            var row = (await Phone.Rows("_User", new { objectId = id })).Single();
+            Assert.Equal(("Mystic", 7), ((string)row["team"], (int)row["points"]));
+        }
+
+        [Fact]
         public async Task LogInRefusesBlankFieldsAndAWrongPasswordAndOpensHomeForTheRightOne()
         {
             new Phone().Start();
