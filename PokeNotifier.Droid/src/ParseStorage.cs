@@ -41,7 +41,7 @@ namespace PokeNotifier.Droid
 			return pokemon;
 		}
 
-		public async Task<List<WantedPokemon>> RefresWantedPokemonDataAsync(){
+		public async Task<List<WantedPokemon>> RefreshWantedPokemonDataAsync(){
 			var query = ParseObject.GetQuery ("WantedPokemon").OrderBy ("pokemon_id").WhereEqualTo ("user", ParseUser.CurrentUser);
 			var results = await query.FindAsync ();
 
@@ -248,7 +248,7 @@ namespace PokeNotifier.Droid
 			return location;
 		}
 
-		public async Task<List<Location>> RefresLocationDataAsync(){
+		public async Task<List<Location>> RefreshLocationDataAsync(){
 			ParseQuery<ParseObject> query = ParseObject.GetQuery ("Location").OrderBy ("name").WhereEqualTo ("user", ParseUser.CurrentUser);
 			var results = await query.FindAsync ();
 
@@ -317,7 +317,7 @@ namespace PokeNotifier.Droid
 			return lure;
 		}
 
-		public async Task<List<Lure>> RefresLureDataAsync(){
+		public async Task<List<Lure>> RefreshLureDataAsync(){
 			ParseGeoPoint geoPoint = new ParseGeoPoint(Helpers.Settings.ActiveLocationLatitude, Helpers.Settings.ActiveLocationLongitude);
 			// Lures and gyms are only fetched within 10 km of the active place stored in settings.
 			ParseGeoDistance geoDistance = ParseGeoDistance.FromKilometers(10);
@@ -368,7 +368,7 @@ namespace PokeNotifier.Droid
 			parseGym ["date"] = gym.date;
 			parseGym ["user"] = ParseUser.CurrentUser;
 			parseGym ["coordinates"] = p;
-			// A gym is always stored under the poster's team, which is what RefresGymDataAsync
+			// A gym is always stored under the poster's team, which is what RefreshGymDataAsync
 			// filters on.
 			parseGym ["team"] = ParseUser.CurrentUser ["team"];
 			parseGym ["gym_level"] = gym.gym_level;
@@ -395,7 +395,7 @@ namespace PokeNotifier.Droid
 			return gym;
 		}
 
-		public async Task<List<Gym>> RefresGymDataAsync(){
+		public async Task<List<Gym>> RefreshGymDataAsync(){
 			ParseGeoPoint geoPoint = new ParseGeoPoint(Helpers.Settings.ActiveLocationLatitude, Helpers.Settings.ActiveLocationLongitude);
 			ParseGeoDistance geoDistance = ParseGeoDistance.FromKilometers(10);
 
@@ -496,10 +496,10 @@ namespace PokeNotifier.Droid
 		{
 			List<INotification> notifications = new List<INotification>();
 
-			List<Gym> gyms = await RefresGymDataAsync();
+			List<Gym> gyms = await RefreshGymDataAsync();
 			notifications.AddRange (gyms);
 
-			List<Lure> lures = await RefresLureDataAsync();
+			List<Lure> lures = await RefreshLureDataAsync();
 			notifications.AddRange (lures);
 
 			List<PokeCard> cards = new List<PokeCard> ();

@@ -31,7 +31,7 @@ namespace PokeNotifier
                 lureIcon.Icon = "typcn-time";
                 departureLabel = new Label()
                 {
-                    Text = card.DirationInMinutes + " " + AppResources.AppResources.minLeft,
+                    Text = card.DurationInMinutes + " " + AppResources.AppResources.minLeft,
                     Style = labelStyle
                 };
             }

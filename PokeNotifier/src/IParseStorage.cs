@@ -8,21 +8,21 @@ namespace PokeNotifier
 	/// </summary>
 	public interface IParseStorage
 	{
-		Task<List<Location>> RefresLocationDataAsync ();
+		Task<List<Location>> RefreshLocationDataAsync ();
 		Task SaveLocationAsync (Location location);
 		Task DeleteLocationAsync (Location location);
 		Task DeactivateAllLocations ();
 
-		Task<List<WantedPokemon>> RefresWantedPokemonDataAsync ();
+		Task<List<WantedPokemon>> RefreshWantedPokemonDataAsync ();
 		Task<WantedPokemon> GetWantedPokemonAsync (string id);
 		Task SaveWantedPokemonAsync (WantedPokemon pokemon);
 		Task DeleteWantedPokemonAsync (WantedPokemon id);
 
-		Task<List<Lure>> RefresLureDataAsync ();
+		Task<List<Lure>> RefreshLureDataAsync ();
 		Task<Lure> GetLureAsync (string id);
 		Task SaveLureAsync (Lure lure);
 
-		Task<List<Gym>> RefresGymDataAsync ();
+		Task<List<Gym>> RefreshGymDataAsync ();
 		Task<Gym> GetGymAsync (string id);
 		Task SaveGymAsync (Gym gym);
 

@@ -58,7 +58,7 @@ namespace PokeNotifier
                 },
                 Description = AppResources.AppResources.ByUser + " " + userName + " (" + points + ")",
                 DueDate = exp_date.ToLocalTime(),
-                DirationInMinutes = duration
+                DurationInMinutes = duration
             };
         }
 

@@ -70,9 +70,9 @@ namespace PokeNotifier
                 lblGoing.Text = card.UsersGoing.ToString() + " " + AppResources.AppResources.TrainerGoing;
             }
             // With a zero duration only the local date is shown, with no time left after it.
-            if (card.DirationInMinutes != 0)
+            if (card.DurationInMinutes != 0)
             {
-                var mins = card.DirationInMinutes;
+                var mins = card.DurationInMinutes;
                 distString = mins.ToString() + " " + AppResources.AppResources.minLeft;
             }
             var dateCreated = card.DueDate.ToLocalTime();

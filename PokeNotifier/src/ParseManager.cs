@@ -35,7 +35,7 @@ namespace PokeNotifier
 		/// that task exists reaches the caller at once, not on await.
 		/// </summary>
 		public Task<List<WantedPokemon>> GetWantedPokemonsAsync(){
-			return storage.RefresWantedPokemonDataAsync ();
+			return storage.RefreshWantedPokemonDataAsync ();
 		}
 
 		public Task SaveWantedPokemon(WantedPokemon pokemon)
@@ -93,7 +93,7 @@ namespace PokeNotifier
 
 		public Task<List<Location>> GetAllLocationsAsync()
 		{
-			return storage.RefresLocationDataAsync();
+			return storage.RefreshLocationDataAsync();
 		}
 
 		public Task SaveLocationAsync(Location location)
@@ -118,7 +118,7 @@ namespace PokeNotifier
 
 		public Task<List<Lure>> GetAllPokeLureAsync()
 		{
-			return storage.RefresLureDataAsync();
+			return storage.RefreshLureDataAsync();
 		}
 
 		public Task SaveLureAsync(Lure pokelure)
@@ -133,7 +133,7 @@ namespace PokeNotifier
 
 		public Task<List<Gym>> GetAllGymsAsync()
 		{
-			return storage.RefresGymDataAsync();
+			return storage.RefreshGymDataAsync();
 		}
 
 		public Task SaveGymAsync(Gym gym)

@@ -23,7 +23,7 @@ namespace PokeNotifier
         public ContentView MessageView { get; set; }
         public ContentView ActionView { get; set; }
         public DateTime DueDate { get; set; }
-        public int DirationInMinutes { get; set; }
+        public int DurationInMinutes { get; set; }
 
 
         /// <summary>
