@@ -226,8 +226,8 @@ namespace PokeNotifier.Droid
 			if (location.id != String.Empty) {  parseLocation.ObjectId = location.id; }
 			parseLocation ["name"] = location.name;
 			parseLocation ["user"] = ParseUser.CurrentUser;
-			ParseGeoPoint firstSeen = new ParseGeoPoint (location.latitude, location.longitude);
-			parseLocation ["coordinates"] = firstSeen;
+			ParseGeoPoint coordinates = new ParseGeoPoint (location.latitude, location.longitude);
+			parseLocation ["coordinates"] = coordinates;
 			parseLocation ["active"] = location.active;
 			return parseLocation;
 		}
@@ -322,25 +322,24 @@ namespace PokeNotifier.Droid
 			// Lures and gyms are only fetched within 10 km of the active place stored in settings.
 			ParseGeoDistance geoDistance = ParseGeoDistance.FromKilometers(10);
 
-			DateTime now = DateTime.Now;
 			// Expiry dates are compared in UTC, so the local clock is converted before it goes
 			// into the query.
-			DateTime now1 = now.ToUniversalTime();
+			DateTime now = DateTime.Now.ToUniversalTime();
 
-			var query = ParseObject.GetQuery("Lure")
+			var teamQuery = ParseObject.GetQuery("Lure")
 				.WhereEqualTo("notify", ParseUser.CurrentUser["team"])
-				.WhereGreaterThan("exp_date", now1)
+				.WhereGreaterThan("exp_date", now)
 				.WhereWithinDistance("coordinates", geoPoint, geoDistance);
 
-			var query1 = ParseObject.GetQuery("Lure")
+			var everyoneQuery = ParseObject.GetQuery("Lure")
 				.WhereEqualTo("notify", "*")
-				.WhereGreaterThan("exp_date", now1)
+				.WhereGreaterThan("exp_date", now)
 				.WhereWithinDistance("coordinates", geoPoint, geoDistance);
 
 			// Two queries are joined with Or so the feed holds lures flagged for the player's own
 			// team plus lures flagged "*" for everyone; both share the same 10 km radius and
 			// unexpired filter.
-			var results = await query.Or(query1).Include("user").FindAsync();
+			var results = await teamQuery.Or(everyoneQuery).Include("user").FindAsync();
 
 			List<Lure> lureData = new List<Lure> ();
 
@@ -399,13 +398,12 @@ namespace PokeNotifier.Droid
 			ParseGeoPoint geoPoint = new ParseGeoPoint(Helpers.Settings.ActiveLocationLatitude, Helpers.Settings.ActiveLocationLongitude);
 			ParseGeoDistance geoDistance = ParseGeoDistance.FromKilometers(10);
 
-			DateTime now = DateTime.Now;
-			DateTime now1 = now.ToUniversalTime();
+			DateTime now = DateTime.Now.ToUniversalTime();
 
 			var query = ParseObject.GetQuery ("Gym").OrderBy("date")
 				.WhereEqualTo("team", ParseUser.CurrentUser["team"])
 				.WhereWithinDistance ("coordinates", geoPoint, geoDistance)
-				.WhereGreaterThan("date", now1);
+				.WhereGreaterThan("date", now);
 
 			var results = await query.Include("user").FindAsync();
 
@@ -428,20 +426,20 @@ namespace PokeNotifier.Droid
 		}
 
 		ParseObject ToLikedObjectObject(Liked_Object lob){
-			ParseObject parseGoing = new ParseObject ("Liked_Object");
+			ParseObject parseLike = new ParseObject ("Liked_Object");
 			string userID = ParseUser.CurrentUser.ObjectId;
 			// The user is stored as a plain object id string, not as a pointer, and the gym and
 			// lure fields hold ids as well.
-			parseGoing ["user"] = userID;
+			parseLike ["user"] = userID;
 
 			if (lob.gym != null) {
-				parseGoing ["gym"] = lob.gym.id;
+				parseLike ["gym"] = lob.gym.id;
 			}
 
 			if (lob.lure != null) {
-				parseGoing ["lure"] = lob.lure.id;
+				parseLike ["lure"] = lob.lure.id;
 			}
-			return parseGoing;
+			return parseLike;
 		}
 
 		/// <summary>

@@ -27,8 +27,8 @@ namespace PokeNotifier
         /// </summary>
         void OnTapGestureRecognizerTapped(object sender, EventArgs e)
         {
-            NotifierDetailXaml notifer = new NotifierDetailXaml(card);
-            Navigation.PushModalAsync(notifer);
+            NotifierDetailXaml detail = new NotifierDetailXaml(card);
+            Navigation.PushModalAsync(detail);
         }
 
         /// <summary>

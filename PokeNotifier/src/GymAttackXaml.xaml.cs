@@ -58,8 +58,8 @@ namespace PokeNotifier {
         locator.PositionChanged += Locator_PositionChanged;
         locator.DesiredAccuracy = 50;
         // A timeout of -1 is passed, so this waits for a fix without a limit.
-        Plugin.Geolocator.Abstractions.Position position1 = await locator.GetPositionAsync(-1);
-        Position position = new Position(position1.Latitude, position1.Longitude);
+        Plugin.Geolocator.Abstractions.Position devicePosition = await locator.GetPositionAsync(-1);
+        Position position = new Position(devicePosition.Latitude, devicePosition.Longitude);
         showStops(position);
         this.map.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMeters(200)), true);
       } catch { }

@@ -16,7 +16,7 @@ namespace PokeNotifier
 		Task<List<WantedPokemon>> RefreshWantedPokemonDataAsync ();
 		Task<WantedPokemon> GetWantedPokemonAsync (string id);
 		Task SaveWantedPokemonAsync (WantedPokemon pokemon);
-		Task DeleteWantedPokemonAsync (WantedPokemon id);
+		Task DeleteWantedPokemonAsync (WantedPokemon pokemon);
 
 		Task<List<Lure>> RefreshLureDataAsync ();
 		Task<Lure> GetLureAsync (string id);

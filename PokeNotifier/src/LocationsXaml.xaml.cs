@@ -13,18 +13,18 @@ namespace PokeNotifier
         {
             // The selection is cleared once the page is opened, so the same row can be tapped again;
             // clearing it brings a null here, which opens nothing.
-            Location x = e.SelectedItem as Location;
-            if (x == null) return;
-            LocationDetailXaml ma = new LocationDetailXaml(x);
-            Navigation.PushAsync(ma);
+            Location location = e.SelectedItem as Location;
+            if (location == null) return;
+            LocationDetailXaml page = new LocationDetailXaml(location);
+            Navigation.PushAsync(page);
             listview.SelectedItem = null;
         }
 
         public void NavToAdd(object sender, System.EventArgs e)
         {
             // Null opens the detail page empty, for entering a new place.
-            LocationDetailXaml ma = new LocationDetailXaml(null);
-            Navigation.PushAsync(ma);
+            LocationDetailXaml page = new LocationDetailXaml(null);
+            Navigation.PushAsync(page);
         }
 
         /// <summary>

@@ -13,10 +13,10 @@ namespace PokeNotifier.Helpers
   {
     /// <summary>
     /// The stored keys are fixed strings; changing one makes earlier saved values unreachable. The
-    /// active location's name is kept under activeLocationDefault whatever the phone's language; it
+    /// active location's name is kept under activeLocationKey whatever the phone's language; it
     /// is the English text that was its key before, so a name saved on an English phone is found.
     /// </summary>
-    private const string activeLocationDefault = "No active location";
+    private const string activeLocationKey = "No active location";
     private const string activeLocationLatitudeKey = "latitude_key";
     private const string activeLocationLongitudeKey = "longitude_key";
 
@@ -34,11 +34,11 @@ namespace PokeNotifier.Helpers
       {
         // Getter and setter use the same fixed key; the default is the resource string in the
         // phone's language.
-        return AppSettings.GetValueOrDefault<string>(activeLocationDefault, AppResources.AppResources.noActiveLocation);
+        return AppSettings.GetValueOrDefault<string>(activeLocationKey, AppResources.AppResources.noActiveLocation);
       }
       set
       {
-        AppSettings.AddOrUpdateValue<string>(activeLocationDefault, value);
+        AppSettings.AddOrUpdateValue<string>(activeLocationKey, value);
         // Subscribers must use the string sender type and the "LocChanged" message to receive the
         // new value.
         MessagingCenter.Send("LocChanged", "LocChanged", value); 
