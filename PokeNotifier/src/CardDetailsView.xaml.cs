@@ -16,11 +16,10 @@ namespace PokeNotifier
                 TextColor = StyleKit.LightTextColor,
             };
 
-            // Uses the explicit string-to-FormattedString conversion, so Description is shown as
-            // one unstyled span.
+            // Description is a plain string, shown as one unstyled span.
             var descLabel = new Label
             {
-                FormattedText = (FormattedString)card.Description,
+                FormattedText = card.Description,
                 FontSize = 12,
                 TextColor = StyleKit.LightTextColor
             };

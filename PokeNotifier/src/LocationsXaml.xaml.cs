@@ -34,16 +34,14 @@ namespace PokeNotifier
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            ListView list = listview;
             try
             {
-                list.ItemsSource = (await App.ParseManager.GetAllLocationsAsync());
+                listview.ItemsSource = await App.ParseManager.GetAllLocationsAsync();
             }
             catch (System.Exception exe)
             {
                 Acr.UserDialogs.UserDialogs.Instance.ShowError(exe.Message, 2000);
             }
-            list = null;
             loadingView.IsRunning = false;
             loadingView.IsEnabled = false;
         }

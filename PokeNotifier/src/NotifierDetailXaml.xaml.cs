@@ -57,8 +57,7 @@ namespace PokeNotifier
             await Task.Delay(400);
             string distString = string.Empty;
             var user = card.Status == CardStatus.Lure ? card.lure.userName : card.gym.userName;
-            var ByUser = user;
-            lblUser.Text = AppResources.AppResources.ByUser + " " + ByUser;
+            lblUser.Text = AppResources.AppResources.ByUser + " " + user;
             // Zero leaves lblGoing at its XAML value, one takes the singular text and two or more
             // take the plural.
             if (card.UsersGoing != 0 && card.UsersGoing > 1)

@@ -79,7 +79,7 @@ namespace PokeNotifier
                 //add cards
                 foreach (var card in cards)
                 {
-                    stackLayout.Children.Add(new ShadowCardView((PokeCard)card));
+                    stackLayout.Children.Add(new ShadowCardView(card));
                 }
 
                 //overviewlayout
