@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PokeNotifier.Tests
 {
-    /// <summary>Jobs 10 to 14: the activity feed, hiding, liking, joining and a card's details.</summary>
+    /// <summary>The activity feed, hiding, liking, joining and a card's details.</summary>
     public class FeedTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Segments = SegmentedControl.FormsPlugin.Abstractions.SegmentedControl;
 
 namespace PokeNotifier.Tests
 {
-    /// <summary>Jobs 7 to 9: locations, reporting a lure, planning a gym attack; then their rules.</summary>
+    /// <summary>Locations, reporting a lure, planning a gym attack; then their rules.</summary>
     public class LocationAndReportTests
     {
         const string Alexanderplatz = "52.521918,13.413215";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PokeNotifier.Tests
 {
-    /// <summary>Jobs 1 to 6: open the app, sign up, name and team, log in, Facebook, home.</summary>
+    /// <summary>Open the app, sign up, name and team, log in, Facebook, home.</summary>
     public class StartTests
     {
         [Fact]

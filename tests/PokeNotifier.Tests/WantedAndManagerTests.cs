@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PokeNotifier.Tests
 {
-    /// <summary>Jobs 15 and 16: wanted Pokémon, and ParseManager's calls that no page makes.</summary>
+    /// <summary>Wanted Pokémon, and ParseManager's calls that no page makes.</summary>
     public class WantedAndManagerTests
     {
         // Opens the wanted list from home; the switch of a row is taken from its cell as a renderer makes it.
