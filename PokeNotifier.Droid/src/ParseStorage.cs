@@ -453,17 +453,17 @@ namespace PokeNotifier.Droid
 			}
 		}
 
-		ParseObject ToGoingUserObject(Going_User lob){
+		ParseObject ToGoingUserObject(Going_User going){
 			ParseObject parseGoing = new ParseObject ("Going_User");
 			string userID = ParseUser.CurrentUser.ObjectId;
 			parseGoing ["user"] = userID;
 
-			if (lob.gym != null) {
-				parseGoing ["gym"] = lob.gym.id;
+			if (going.gym != null) {
+				parseGoing ["gym"] = going.gym.id;
 			}
 
-			if (lob.lure != null) {
-				parseGoing ["lure"] = lob.lure.id;
+			if (going.lure != null) {
+				parseGoing ["lure"] = going.lure.id;
 			}
 			return parseGoing;
 		}

@@ -178,12 +178,12 @@ namespace PokeNotifier
 			return await localStorage.GetUserGoings ();
 		}
 		
-		public async Task AddLocalGoingUser(Going_User lo){
-			await localStorage.AddUser (lo);
+		public async Task AddLocalGoingUser(Going_User go){
+			await localStorage.AddUser (go);
 		}
 		
-		public async Task RemoveLocalGoingUser(Going_User lo){
-			await localStorage.RemoveUser (lo);
+		public async Task RemoveLocalGoingUser(Going_User go){
+			await localStorage.RemoveUser (go);
 		}
 		
 		public async Task<bool> isAlreadyGoing(string id){

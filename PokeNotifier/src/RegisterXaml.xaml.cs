@@ -30,11 +30,11 @@ namespace PokeNotifier
                 // unchanged; three characters is the minimum name length.
                 if (usernameEntry.Text.Length >= 3)
                 {
-                    btnLogin.IsEnabled = true;
+                    btnRegister.IsEnabled = true;
                 }
                 else
                 {
-                    btnLogin.IsEnabled = false;
+                    btnRegister.IsEnabled = false;
                 }
             }
             catch
@@ -51,7 +51,7 @@ namespace PokeNotifier
             if (isUpdate)
             {
                 welcomeText.Text = AppResources.AppResources.UpdateText + AppResources.AppResources.registerFirstScreenText;
-                btnLogin.Text = AppResources.AppResources.registerFBSave;
+                btnRegister.Text = AppResources.AppResources.registerFBSave;
             }
             // Each element scales in only after the previous one finishes, so the four animations
             // run one after another.

@@ -60,7 +60,7 @@ namespace PokeNotifier.Tests
             phone.Tap("Sign up");
             var register = await phone.Shows<RegisterXaml>();
             var name = register.FindByName<Entry>("usernameEntry");
-            var button = register.FindByName<Button>("btnLogin");
+            var button = register.FindByName<Button>("btnRegister");
 
             name.Text = "ab";
             Assert.False(button.IsEnabled);
