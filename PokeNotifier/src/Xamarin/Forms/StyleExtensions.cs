@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace Xamarin.Forms
 {
-   public static class Xinions   // ‘Xamarin’ + ‘Styles’
+   public static class StyleExtensions
   {
      // Creates a new Style based on the given one
      public static Style Clone (this Style _style)
